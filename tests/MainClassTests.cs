@@ -2,9 +2,13 @@ using Act.Framework.Contacts;
 using Act.Framework.Histories;
 using Act.Framework.Opportunities;
 using Act.UI;
+using System;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 using ZalmeRia.HistoryWatch;
+using ZalmeRia.Utilities;
 
 // The plug-in and the log share one log file and the console.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -65,6 +69,32 @@ namespace ZalmeRia.Tests
 
             Assert.Equal(new[] { "Carol" }, Saved(CreateHistory(new[] { carol })));
             Assert.Equal(new[] { "Carol" }, Saved(CreateHistory(new[] { carol }, new Opportunity("Empty"))));
+        }
+
+        [Fact]
+        public void HistoryKeepsItsContactsWhenTheMergedListCannotBeLoaded()
+        {
+            _actApp.LogOn();
+            // A contact of another database: looking it up by ID here fails.
+            Contact stranger = new ActApplication().ActFramework.Contacts.CreateContact("Stranger");
+
+            History history = CreateHistory(new[] { Contact("Carol") }, new Opportunity("Big deal", stranger));
+
+            Assert.Equal(new[] { "Carol" }, Saved(history));
+        }
+
+        [Fact]
+        public void HistoryIsHandledOnceAfterLoggingOffAndOnAgain()
+        {
+            _actApp.LogOn();
+            _actApp.LogOff();
+            _actApp.LogOn();
+            string name = "Deal " + Guid.NewGuid();
+
+            CreateHistory(new Contact[0], new Opportunity(name, Contact("Alice")));
+
+            string log = File.ReadAllText(Logger.GetFolderPath() + "\\debug.log");
+            Assert.Single(Regex.Matches(log, "Now processing Opp - " + name));
         }
 
         [Fact]

@@ -42,6 +42,8 @@ namespace ZalmeRia.HistoryWatch
 
         private void BeforeLogoff(object Sender, EventArgs e)
         {
+            // AfterLogon subscribes again on the next logon.
+            _actApp.ActFramework.Histories.CreateHistoryComplete -= new Act.Framework.Histories.HistoryManager.CreateHistoryCompleteDelegate(History_CreateHistoryComplete);
         }
 
         // Adds a custom item to a command bar
@@ -155,7 +157,7 @@ namespace ZalmeRia.HistoryWatch
         }
 
         /// <summary>
-        /// Returns null on failure, which the caller then assigns to the history.
+        /// Returns null on failure; the caller then leaves the history's contacts as they are.
         /// </summary>
         private Act.Framework.Contacts.ContactList CreateContactList(List<Act.Framework.Contacts.Contact> lstContacts)
         {
@@ -204,6 +206,10 @@ namespace ZalmeRia.HistoryWatch
                     }
                 }
                 Act.Framework.Contacts.ContactList newContactList = CreateContactList(lstInfo);
+                if (newContactList == null)
+                {
+                    return;
+                }
                 history.ContactList = newContactList;     
                 history.Update();
                 logger.Write("History is now linked to new contacts.");

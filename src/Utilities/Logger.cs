@@ -64,8 +64,8 @@ namespace ZalmeRia.Utilities
         public void Write(string text)
         {
             // Normalizes bare newlines so multi-line messages read correctly on Windows; existing
-            // "\r\n" becomes "\r\r\n".
-            text = text.Replace("\n", "\r\n");
+            // "\r\n" stays as it is.
+            text = text.Replace("\r\n", "\n").Replace("\n", "\r\n");
             DateTime currentDate = DateTime.Now;
             // Date and time use the current culture's format, so entries differ between machines.
             string date = "[" + currentDate.ToShortDateString() + " " + currentDate.ToLongTimeString() + "]:\t";
