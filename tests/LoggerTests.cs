@@ -11,7 +11,7 @@ namespace ZalmeRia.Tests
         private readonly Logger _logger = Logger.GetInstance();
         private readonly string _id = Guid.NewGuid().ToString();
 
-        private static string LogFile()
+        internal static string LogFile()
         {
             return File.ReadAllText(Logger.GetFolderPath() + "\\debug.log");
         }

@@ -3,12 +3,10 @@ using Act.Framework.Histories;
 using Act.Framework.Opportunities;
 using Act.UI;
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 using ZalmeRia.HistoryWatch;
-using ZalmeRia.Utilities;
 
 // The plug-in and the log share one log file and the console.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -93,8 +91,7 @@ namespace ZalmeRia.Tests
 
             CreateHistory(new Contact[0], new Opportunity(name, Contact("Alice")));
 
-            string log = File.ReadAllText(Logger.GetFolderPath() + "\\debug.log");
-            Assert.Single(Regex.Matches(log, "Now processing Opp - " + name));
+            Assert.Single(Regex.Matches(LoggerTests.LogFile(), "Now processing Opp - " + name));
         }
 
         [Fact]
