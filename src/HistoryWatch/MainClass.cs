@@ -12,7 +12,7 @@ namespace ZalmeRia.HistoryWatch
     /// </summary>
     public class MainClass : IPlugin
     {
-        #region Data Memebers
+        #region Data Members
 
         private ActApplication _actApp;
         Logger logger = Logger.GetInstance();
@@ -190,22 +190,22 @@ namespace ZalmeRia.HistoryWatch
             try
             {
                 Act.Framework.Contacts.ContactList historyContacts = history.ContactList;
-                List<Act.Framework.Contacts.Contact> lstInfo = new List<Act.Framework.Contacts.Contact>();
+                List<Act.Framework.Contacts.Contact> lstMergedContacts = new List<Act.Framework.Contacts.Contact>();
                 foreach (Act.Framework.Contacts.Contact con in historyContacts)
                 {
-                    lstInfo.Add(con);
+                    lstMergedContacts.Add(con);
                 }
                 foreach (Act.Framework.Contacts.Contact con in lstContacts)
                 {
                     // Contains relies on Contact equality; if that is reference-based, the same
                     // contact loaded twice counts as distinct.
-                    if (!lstInfo.Contains(con))
+                    if (!lstMergedContacts.Contains(con))
                     {
                         logger.Write("Adding contact to history -- Name: " + con.FullName);
-                        lstInfo.Add(con);
+                        lstMergedContacts.Add(con);
                     }
                 }
-                Act.Framework.Contacts.ContactList newContactList = CreateContactList(lstInfo);
+                Act.Framework.Contacts.ContactList newContactList = CreateContactList(lstMergedContacts);
                 if (newContactList == null)
                 {
                     return;
