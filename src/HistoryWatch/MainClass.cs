@@ -137,7 +137,7 @@ namespace ZalmeRia.HistoryWatch
                     }
                     // With no existing contacts the opportunity's list is assigned as is;
                     // otherwise the two are merged without duplicates.
-                    if ((histContacts == null || histContacts.Count == 0))
+                    if (histContacts == null || histContacts.Count == 0)
                     {
                         history.ContactList = oppContacts;
                     }
@@ -164,15 +164,12 @@ namespace ZalmeRia.HistoryWatch
             try
             {
                 List<Guid> lstContactIds = new List<Guid>();
-                // Overwritten below; initial empty array is never read.
-                Guid[] ContactId = new Guid[] { };
                 foreach (Act.Framework.Contacts.Contact contact in lstContacts)
                 {
                     lstContactIds.Add(contact.ID);
                 }
-                ContactId = lstContactIds.ToArray();
                 // Reloads contacts by ID to build a framework ContactList from a plain list.
-                return _actApp.ActFramework.Contacts.GetContactsByID(null, ContactId);
+                return _actApp.ActFramework.Contacts.GetContactsByID(null, lstContactIds.ToArray());
             }
             catch (Exception ex)
             {
